@@ -48,3 +48,136 @@ CREATE OR REPLACE PROCEDURE SP_CP_GetModules(GUID INT)
 
 CREATE OR REPLACE PROCEDURE SP_CP_GetCustomerDetails(GUID INT)
   SELECT c.Customer_Id, c.Customer_Name, c.Email, c.Mobile FROM Customer c WHERE c.GUID = GUID //
+
+CREATE OR REPLACE PROCEDURE SP_CP_GetMasters_Token(WorkItem_Id INT, Customer_Id INT)
+BEGIN
+  SELECT m.Module_Id, m.Module_Name FROM Module m WHERE m.Customer_Id = Customer_Id ORDER BY m.Module_Id;
+  SELECT c.Contact_Id, c.Contact_Name, c.Email FROM Contact c WHERE c.Customer_Id = Customer_Id ORDER BY c.Contact_Id;
+END //
+
+CREATE OR REPLACE PROCEDURE SP_CP_Token_InsertUpdate(Customer_Id INT, INOUT WorkItem_Id INT, INOUT Token_No VARCHAR(2000),
+  Date DATETIME, Module_Id INT, Version VARCHAR(50), Description TEXT, Contact_Id INT, User_Name VARCHAR(100),
+  Reported_By VARCHAR(100), PID INT, Employee_Id INT, How_Reported VARCHAR(50), Priority_Id INT, SCType_Id INT,
+  Efforts_Assigned DECIMAL(10,2), Target_Date DATETIME)
+BEGIN
+  IF IFNULL(WorkItem_Id, 0) = 0 THEN
+    INSERT INTO WorkItem (Customer_Id, WI_date, Module_Id, Version, WorkItem_Desc, Contact_Id, User_Name, Reported_By, PID,
+      Employee_Id, How_Reported, Priority_Id, SCType_Id, Efforts_Assigned, Target_Date, Status_Id)
+    VALUES (Customer_Id, Date, Module_Id, Version, Description, Contact_Id, User_Name, Reported_By, PID,
+      Employee_Id, How_Reported, Priority_Id, SCType_Id, Efforts_Assigned, Target_Date, 1);
+    SET WorkItem_Id = LAST_INSERT_ID(), Token_No = CONCAT('T', LPAD(WorkItem_Id, 6, '0'));
+    UPDATE WorkItem w SET w.Token_No = Token_No WHERE w.WorkItem_Id = WorkItem_Id;
+  ELSE
+    UPDATE WorkItem w SET w.WI_date = Date, w.Module_Id = Module_Id, w.Version = Version, w.WorkItem_Desc = Description,
+      w.Contact_Id = Contact_Id, w.User_Name = User_Name, w.Reported_By = Reported_By, w.PID = PID,
+      w.Employee_Id = Employee_Id, w.How_Reported = How_Reported, w.Priority_Id = Priority_Id, w.SCType_Id = SCType_Id,
+      w.Efforts_Assigned = Efforts_Assigned, w.Target_Date = Target_Date
+    WHERE w.WorkItem_Id = WorkItem_Id AND w.Customer_Id = Customer_Id;
+    SET Token_No = (SELECT w.Token_No FROM WorkItem w WHERE w.WorkItem_Id = WorkItem_Id AND w.Customer_Id = Customer_Id);
+  END IF;
+  IF Employee_Id > 0 AND Token_No IS NOT NULL AND NOT Employee_Id <=> (SELECT a.Employee_Id FROM Assignment a
+      WHERE a.WorkItem_Id = WorkItem_Id ORDER BY a.Assignment_Id DESC LIMIT 1) THEN
+    INSERT INTO Assignment (WorkItem_Id, Employee_Id, Assigned_Date) VALUES (WorkItem_Id, Employee_Id, NOW());
+  END IF;
+END //
+
+CREATE OR REPLACE PROCEDURE SP_CP_GetTokenDetails_List(GUID INT, Module_Id INT, From_Date DATETIME, To_Date DATETIME,
+  WorkItem_Id INT, Status INT, Description VARCHAR(500), PageIndex INT, PageSize INT)
+BEGIN
+  DECLARE Skip INT DEFAULT (GREATEST(PageIndex, 1) - 1) * PageSize;
+  CREATE OR REPLACE TEMPORARY TABLE Found AS
+    SELECT w.* FROM WorkItem w JOIN Customer c ON c.Customer_Id = w.Customer_Id
+    WHERE c.GUID = GUID AND w.WI_date BETWEEN From_Date AND To_Date
+      AND (IFNULL(Module_Id, 0) = 0 OR w.Module_Id = Module_Id)
+      AND (IFNULL(WorkItem_Id, 0) = 0 OR w.WorkItem_Id = WorkItem_Id)
+      AND (IFNULL(Status, 0) = 0 OR w.Status_Id = Status)
+      AND (IFNULL(Description, '') = '' OR w.WorkItem_Desc LIKE CONCAT('%', Description, '%'));
+  SELECT * FROM Found f ORDER BY f.WI_date DESC, f.WorkItem_Id DESC LIMIT Skip, PageSize;
+  SELECT COUNT(*) FROM Found;
+  DROP TEMPORARY TABLE Found;
+END //
+
+CREATE OR REPLACE PROCEDURE SP_CP_GetTokenDetails_Single(WorkItem_Id INT, Customer_Id INT, UserName VARCHAR(100), Mode INT)
+BEGIN
+  SELECT w.* FROM WorkItem w WHERE w.WorkItem_Id = WorkItem_Id AND w.Customer_Id = Customer_Id;
+  SELECT c.Comment_Id, c.UserName, c.Remark, c.Comment_Date FROM Comment c WHERE c.WorkItem_Id = WorkItem_Id ORDER BY 1;
+  SELECT s.SignOff_Id, s.Status_Id, s.UserName, s.Remark, s.SignOff_Date FROM SignOff s WHERE s.WorkItem_Id = WorkItem_Id ORDER BY 1;
+  SELECT l.Level_Id, l.Level_Name, l.Email FROM Escalation_Level l ORDER BY 1;
+  SELECT e.SRNO, e.Level_Id, e.UserName, e.Remark, e.Escalation_Date FROM Escalation e WHERE e.WorkItem_Id = WorkItem_Id ORDER BY 1;
+  SELECT d.Document_Id, d.File_Name FROM Document d WHERE d.WorkItem_Id = WorkItem_Id ORDER BY 1;
+  SELECT p.Progress_Id, p.Status_Id, p.UserName, p.Remark, p.Progress_Date FROM Progress p WHERE p.WorkItem_Id = WorkItem_Id ORDER BY 1;
+  SELECT a.Employee_Id, a.Assigned_Date FROM Assignment a WHERE a.WorkItem_Id = WorkItem_Id ORDER BY a.Assignment_Id;
+END //
+
+CREATE OR REPLACE PROCEDURE SP_CP_Token_Comment(WorkItem_Id INT, Customer_Id INT, UserName VARCHAR(100), Remark TEXT,
+  INOUT Comment_Id INT, INOUT EmailID VARCHAR(2000))
+BEGIN
+  INSERT INTO Comment (WorkItem_Id, UserName, Remark, Comment_Date)
+    SELECT w.WorkItem_Id, UserName, Remark, NOW() FROM WorkItem w WHERE w.WorkItem_Id = WorkItem_Id AND w.Customer_Id = Customer_Id;
+  SET Comment_Id = LAST_INSERT_ID(), EmailID = FN_Notify(WorkItem_Id, EmailID);
+END //
+
+CREATE OR REPLACE PROCEDURE SP_CP_Token_Escalate(WorkItem_Id INT, Customer_Id INT, UserName VARCHAR(100), Remark TEXT,
+  Level_Id INT, INOUT SRNO INT)
+BEGIN
+  INSERT INTO Escalation (WorkItem_Id, Level_Id, UserName, Remark, Escalation_Date)
+    SELECT w.WorkItem_Id, Level_Id, UserName, Remark, NOW() FROM WorkItem w WHERE w.WorkItem_Id = WorkItem_Id AND w.Customer_Id = Customer_Id;
+  SET SRNO = LAST_INSERT_ID();
+END //
+
+CREATE OR REPLACE PROCEDURE SP_CP_Token_SignOff(WorkItem_Id INT, Customer_Id INT, UserName VARCHAR(100), Remark TEXT,
+  New_Status_Id INT, INOUT Email_Id VARCHAR(2000), INOUT Prpgress_Id INT)
+BEGIN
+  UPDATE WorkItem w SET w.Status_Id = New_Status_Id WHERE w.WorkItem_Id = WorkItem_Id AND w.Customer_Id = Customer_Id;
+  IF ROW_COUNT() > 0 THEN
+    INSERT INTO SignOff (WorkItem_Id, Status_Id, UserName, Remark, SignOff_Date) VALUES (WorkItem_Id, New_Status_Id, UserName, Remark, NOW());
+    INSERT INTO Progress (WorkItem_Id, Status_Id, UserName, Remark, Progress_Date) VALUES (WorkItem_Id, New_Status_Id, UserName, Remark, NOW());
+    SET Prpgress_Id = LAST_INSERT_ID();
+  END IF;
+  SET Email_Id = FN_Notify(WorkItem_Id, Email_Id);
+END //
+
+CREATE OR REPLACE PROCEDURE SP_CP_Token_SetStatus(WorkItem_Id INT, Customer_Id INT, UserName VARCHAR(100), Remark TEXT,
+  New_Status_Id INT, INOUT Email_Id VARCHAR(2000))
+BEGIN
+  UPDATE WorkItem w SET w.Status_Id = New_Status_Id WHERE w.WorkItem_Id = WorkItem_Id AND w.Customer_Id = Customer_Id;
+  IF ROW_COUNT() > 0 THEN
+    INSERT INTO Progress (WorkItem_Id, Status_Id, UserName, Remark, Progress_Date) VALUES (WorkItem_Id, New_Status_Id, UserName, Remark, NOW());
+  END IF;
+  SET Email_Id = FN_Notify(WorkItem_Id, Email_Id);
+END //
+
+CREATE OR REPLACE PROCEDURE SP_CP_Token_Close(WorkItem_Id INT, Customer_Id INT, UserName VARCHAR(100), Remark TEXT,
+  INOUT Email_Id VARCHAR(2000))
+  CALL SP_CP_Token_SetStatus(WorkItem_Id, Customer_Id, UserName, Remark, 2, Email_Id) //
+
+CREATE OR REPLACE PROCEDURE SP_CP_Token_ReOpen(WorkItem_Id INT, Customer_Id INT, UserName VARCHAR(100), Remark TEXT,
+  INOUT Email_Id VARCHAR(2000))
+  CALL SP_CP_Token_SetStatus(WorkItem_Id, Customer_Id, UserName, Remark, 1, Email_Id) //
+
+CREATE OR REPLACE PROCEDURE SP_CP_Token_Delete(WorkItem_Id INT, Customer_Id INT, UserName VARCHAR(100), Remark TEXT,
+  INOUT Email_Id VARCHAR(2000))
+BEGIN
+  SET Email_Id = FN_Notify(WorkItem_Id, Email_Id);
+  DELETE w FROM WorkItem w WHERE w.WorkItem_Id = WorkItem_Id AND w.Customer_Id = Customer_Id;
+END //
+
+CREATE OR REPLACE PROCEDURE SP_CP_GetTokenSummary(Customer_Id INT, UserName VARCHAR(100))
+  SELECT s.Status_Id, s.Status_Name, COUNT(w.WorkItem_Id) AS Token_Count
+  FROM Status s LEFT JOIN WorkItem w ON w.Status_Id = s.Status_Id AND w.Customer_Id = Customer_Id
+  GROUP BY s.Status_Id, s.Status_Name ORDER BY s.Status_Id //
+
+CREATE OR REPLACE PROCEDURE SP_CP_TokenAlert_Init(WorkItem_Id INT, Process_Id INT, Ref_Id INT, Email_From VARCHAR(200),
+  UserName VARCHAR(100))
+BEGIN
+  INSERT INTO Token_Alert (WorkItem_Id, Process_Id, Ref_Id, Email_From, Email_To, Created_By)
+    SELECT w.WorkItem_Id, Process_Id, Ref_Id, Email_From, FN_Notify(w.WorkItem_Id, ''), UserName
+    FROM WorkItem w WHERE w.WorkItem_Id = WorkItem_Id;
+  IF ROW_COUNT() > 0 THEN
+    SELECT a.Item_Id, w.Token_No, w.WorkItem_Desc, a.Email_From, a.Email_To, a.Process_Id, a.Ref_Id
+    FROM Token_Alert a JOIN WorkItem w ON w.WorkItem_Id = a.WorkItem_Id WHERE a.Item_Id = LAST_INSERT_ID();
+  END IF;
+END //
+
+CREATE OR REPLACE PROCEDURE SP_CP_TokenAlert_Update(Item_Id INT, Remark TEXT, UserName VARCHAR(100))
+  UPDATE Token_Alert a SET a.Remark = Remark, a.Sent_By = UserName, a.Sent_Date = NOW() WHERE a.Item_Id = Item_Id //

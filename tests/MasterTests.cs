@@ -4,17 +4,12 @@ using Xunit;
 
 namespace Tests
 {
-    public class MasterTests
+    public class MasterTests : PortalTest
     {
-        public MasterTests()
-        {
-            SqlHelper.strConnectionString = "Server=127.0.0.1,1433;Database=portal;User ID=portal;Password=portal;Encrypt=false";
-        }
-
         [Fact]
         public void GetAllModuleList_returns_the_modules_of_the_customer_with_that_guid()
         {
-            var modules = new TicketDL().GetAllModuleList(1001);
+            var modules = dl.GetAllModuleList(1001);
             Assert.Equal(new[] { "Billing", "Inventory" }, modules.Select(m => m.Module_Name));
             Assert.Equal(new[] { 1, 2 }, modules.Select(m => m.Module_Id));
         }
@@ -22,7 +17,7 @@ namespace Tests
         [Fact]
         public void GetCustomerDetails_returns_the_customer_row()
         {
-            var customer = Assert.Single(new TicketDL().GetCustomerDetails(1002));
+            var customer = Assert.Single(dl.GetCustomerDetails(1002));
             Assert.Equal(2, customer.Customer_Id);
             Assert.Equal("Globex Foods", customer.Customer_Name);
             Assert.Equal("it@globex.example", customer.Email);
