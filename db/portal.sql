@@ -181,3 +181,48 @@ END //
 
 CREATE OR REPLACE PROCEDURE SP_CP_TokenAlert_Update(Item_Id INT, Remark TEXT, UserName VARCHAR(100))
   UPDATE Token_Alert a SET a.Remark = Remark, a.Sent_By = UserName, a.Sent_Date = NOW() WHERE a.Item_Id = Item_Id //
+
+CREATE OR REPLACE PROCEDURE SP_WEB_WorkItems_SummaryReport(FromDate DATETIME, ToDate DATETIME, Customer_Id INT, Emp_Id INT,
+  UserName VARCHAR(100), HostName VARCHAR(100), ReportName VARCHAR(100), Type INT, Sort_By VARCHAR(100))
+  SELECT w.Module_Id, m.Module_Name, w.SCType_Id, COUNT(*) AS Total_Count,
+    COUNT(CASE WHEN w.Status_Id = 1 THEN 1 END) AS Open_Count, COUNT(CASE WHEN w.Status_Id = 2 THEN 1 END) AS Closed_Count
+  FROM WorkItem w JOIN Module m ON m.Module_Id = w.Module_Id
+  WHERE w.WI_date BETWEEN FromDate AND ToDate AND (IFNULL(Customer_Id, 0) = 0 OR w.Customer_Id = Customer_Id)
+    AND (IFNULL(Emp_Id, 0) = 0 OR w.Employee_Id = Emp_Id)
+  GROUP BY w.Module_Id, m.Module_Name, w.SCType_Id ORDER BY m.Module_Name, w.SCType_Id //
+
+CREATE OR REPLACE PROCEDURE SP_WEB_WorkItems_SummaryReport_DrillDown(FromDate DATETIME, ToDate DATETIME, Customer_Id INT,
+  Emp_Id INT, Module_Id INT, SCType_Id INT, UserName VARCHAR(100), HostName VARCHAR(100), ReportName VARCHAR(100), StatusType INT)
+  SELECT w.WorkItem_Id, w.Token_No, w.WI_date, w.WorkItem_Desc, w.Status_Id FROM WorkItem w
+  WHERE w.WI_date BETWEEN FromDate AND ToDate AND (IFNULL(Customer_Id, 0) = 0 OR w.Customer_Id = Customer_Id)
+    AND (IFNULL(Emp_Id, 0) = 0 OR w.Employee_Id = Emp_Id) AND w.Module_Id = Module_Id AND w.SCType_Id = SCType_Id
+    AND (IFNULL(StatusType, 0) = 0 OR w.Status_Id = StatusType)
+  ORDER BY w.WorkItem_Id //
+
+CREATE OR REPLACE PROCEDURE SP_EP_GetTimesheet(Employee_Id INT, Date DATETIME, Customer_ID INT, Module_ID INT, IS_GENERAL TINYINT(1))
+  SELECT t.* FROM TimeSheet_Entry t
+  WHERE t.Employee_Id = Employee_Id AND t.Date = DATE(Date) AND t.IS_GENERAL = IS_GENERAL
+    AND (IFNULL(Customer_ID, 0) = 0 OR t.Customer_ID = Customer_ID) AND (IFNULL(Module_ID, 0) = 0 OR t.Module_Id = Module_ID)
+  ORDER BY t.Customer_ID, t.Module_Id //
+
+-- TimeSheet arrives as JSON: an array of rows, each an array in TimeSheetData's property order.
+CREATE OR REPLACE PROCEDURE SP_EP_TimeSheet_Save(TimeSheet LONGTEXT)
+BEGIN
+  CREATE OR REPLACE TEMPORARY TABLE Entry AS SELECT * FROM JSON_TABLE(TimeSheet, '$[*]' COLUMNS (
+    Employee_Id INT PATH '$[0]', Date DATE PATH '$[1]', Customer_ID INT PATH '$[2]', Module_Id INT PATH '$[3]',
+    Hours DECIMAL(5,2) PATH '$[4]', Remark TEXT PATH '$[5]', IS_GENERAL TINYINT(1) PATH '$[6]')) j;
+  DELETE t FROM TimeSheet_Entry t JOIN (SELECT DISTINCT Employee_Id, Date FROM Entry) e
+    ON e.Employee_Id = t.Employee_Id AND e.Date = t.Date;
+  INSERT INTO TimeSheet_Entry SELECT * FROM Entry;
+  DROP TEMPORARY TABLE Entry;
+END //
+
+CREATE OR REPLACE PROCEDURE SP_SendOTP(Customer_Id INT, Customer_Name VARCHAR(200), Mobile VARCHAR(20), Email VARCHAR(200), GUID INT)
+  UPDATE Customer c SET c.Email_OTP = LPAD(FLOOR(RAND() * 1000000), 6, '0'), c.Mobile_OTP = LPAD(FLOOR(RAND() * 1000000), 6, '0')
+  WHERE c.Customer_Id = Customer_Id //
+
+CREATE OR REPLACE PROCEDURE SP_VerifyOTP(Customer_Id INT, Email_OTP VARCHAR(6), Mobile_OTP VARCHAR(6), INOUT Message VARCHAR(2000))
+  SET Message = IF(EXISTS(SELECT 1 FROM Customer c WHERE c.Customer_Id = Customer_Id AND c.Email_OTP = Email_OTP
+    AND c.Mobile_OTP = Mobile_OTP), 'OTP verified', 'Invalid OTP') //
+
+DELIMITER ;

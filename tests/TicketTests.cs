@@ -9,15 +9,6 @@ namespace Tests
 {
     public class TicketTests : PortalTest
     {
-        static TicketDetails NewTicket(string description, int customer = 1) => new TicketDetails
-        {
-            Customer_Id = customer, WI_date = DateTime.Today, Target_Date = DateTime.Today.AddDays(7),
-            Module_Id = customer == 1 ? 1 : 3, Contact_Id = customer == 1 ? 1 : 3, WorkItem_Desc = description,
-            User_Name = "tester", Employee_Id = 7, Efforts_Assigned = 2.5m, Priority_Id = 1, SCType_Id = 1,
-        };
-
-        int Raise(TicketDetails ticket) => int.Parse(dl.SaveTicket(ticket).Split('#')[1]);
-
         static string[] Parts(string result)
         {
             var parts = result.Split('#');
