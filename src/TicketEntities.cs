@@ -20,10 +20,8 @@ namespace HighriseEntityFramework
             public int WorkItem_Id { get; set; }
             public int Customer_Id { get; set; }
         }
-        public class ModuleDataList
+        public class ModuleDataList : ModuleList
         {
-            public int Module_Id { get; set; }
-            public string Module_Name { get; set; }
         }
         public class ContactList
         {
