@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using DataAccessLayer;
 using HighriseEntityFramework;
@@ -81,7 +82,7 @@ namespace Tests
             int id = Raise(NewTicket("login fails"));
             var parts = Parts(dl.SaveAllComments(new AllCommentsData { WorkItem_Id = id, Customer_Id = 1, UserName = "asha", Remark = "retry", EmailID = "boss@acme.example" }));
             Assert.Equal("boss@acme.example;asha@acme.example", parts[2]);
-            var comment = (CommentDetails)dl.GetTokenDetails_Single(new TicketListSingleFilter { WorkItem_Id = id, Customer_Id = 1 })[1].Single();
+            var comment = (CommentDetails)Details(id)[1].Single();
             Assert.Equal(comment.Comment_Id.ToString(), parts[1]);
             Assert.Equal("", dl.SaveAllComments(new AllCommentsData { WorkItem_Id = id, Customer_Id = 2, UserName = "x", Remark = "not mine" }));
         }
@@ -91,7 +92,7 @@ namespace Tests
         {
             int id = Raise(NewTicket("data lost"));
             var parts = Parts(dl.SaveEscalation(new EscalationData { WorkItem_Id = id, Customer_Id = 1, UserName = "asha", Remark = "urgent", Level_Id = 1 }));
-            var escalation = (EscalationDetails)dl.GetTokenDetails_Single(new TicketListSingleFilter { WorkItem_Id = id, Customer_Id = 1 })[4].Single();
+            var escalation = (EscalationDetails)Details(id)[4].Single();
             Assert.Equal((escalation.SRNO.ToString(), "urgent"), (parts[1], escalation.Remark));
         }
 
@@ -100,7 +101,7 @@ namespace Tests
         {
             int id = Raise(NewTicket("needs sign-off"));
             var parts = Parts(dl.SaveSignoff(new SignoffData { WorkItem_Id = id, Customer_Id = 1, UserName = "asha", Remark = "ok", New_Status_Id = 3 }));
-            var lists = dl.GetTokenDetails_Single(new TicketListSingleFilter { WorkItem_Id = id, Customer_Id = 1 });
+            var lists = Details(id);
             Assert.Equal("asha@acme.example", parts[1]);
             Assert.Equal(((ProgressDetails)lists[6].Single()).Progress_Id.ToString(), parts[2]);
             Assert.Equal(3, ((TicketDetails)lists[0].Single()).Status_Id);
@@ -118,7 +119,9 @@ namespace Tests
             Assert.Equal("", dl.CloseTicket(new FilterData { WorkItem_Id = id, Customer_Id = 2 }));
         }
 
-        int StatusOf(int id) => ((TicketDetails)dl.GetTokenDetails_Single(new TicketListSingleFilter { WorkItem_Id = id, Customer_Id = 1 })[0].Single()).Status_Id;
+        List<List<object>> Details(int id) => dl.GetTokenDetails_Single(new TicketListSingleFilter { WorkItem_Id = id, Customer_Id = 1 });
+
+        int StatusOf(int id) => ((TicketDetails)Details(id)[0].Single()).Status_Id;
 
         [Fact]
         public void DeleteToken_deletes_only_the_customers_ticket()
@@ -126,7 +129,7 @@ namespace Tests
             int id = Raise(NewTicket("raised by mistake"));
             Assert.Equal("", dl.DeleteToken(new FilterData { WorkItem_Id = id, Customer_Id = 2 }));
             Assert.Equal("asha@acme.example", Parts(dl.DeleteToken(new FilterData { WorkItem_Id = id, Customer_Id = 1, UserName = "asha" }))[1]);
-            Assert.Empty(dl.GetTokenDetails_Single(new TicketListSingleFilter { WorkItem_Id = id, Customer_Id = 1 })[0]);
+            Assert.Empty(Details(id)[0]);
         }
 
         [Fact]
