@@ -64,6 +64,12 @@ namespace DataAccessLayer
                 }
 
                 dr = cmd.ExecuteReader();
+                // Columns that have no matching property are ignored, and properties that have no
+                // matching column keep their default value.
+                objList = ReaderToList<T>(dr);
+                // Output values arrive after the last result set, so they are set once the reader
+                // is closed.
+                dr.Close();
                 if (outParams != null)
                 {
                     // Copies each output value back under the same key, so the caller reads
@@ -71,9 +77,6 @@ namespace DataAccessLayer
                     foreach (string outParam in outParams)
                         @params[outParam] = cmd.Parameters[outParam].Value;
                 }
-                // Columns that have no matching property are ignored, and properties that have no
-                // matching column keep their default value.
-                objList = ReaderToList<T>(dr);
             }
             finally
             {
@@ -119,6 +122,7 @@ namespace DataAccessLayer
                         ReaderToMultipleList(dr, objoutput);
                         dr.NextResult();
                     }
+                    dr.Close();
                     if (outParams != null)
                     {
                         foreach (string outParam in outParams)

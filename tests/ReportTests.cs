@@ -84,5 +84,25 @@ namespace Tests
             Assert.Equal("meera@globex.example", ds.Tables[1].Rows[0]["Email"]);
             Assert.Null(new SqlHelper().GetMultipleResultSets("SP_CP_TokenAlert_Update", new Dictionary<string, object> { { "@Item_Id", -1 }, { "@Remark", "" }, { "@UserName", "" } }));
         }
+
+        [Fact]
+        public void GetSingleDataList_and_GetMultipleDataList_return_the_output_value_set_after_the_rows()
+        {
+            using (var db = new MySqlConnection("Server=127.0.0.1;Database=portal;User ID=portal;Password=portal"))
+            {
+                db.Open();
+                new MySqlCommand("CREATE OR REPLACE PROCEDURE SP_Test_Modules_Count(GUID INT, INOUT Total INT) BEGIN CALL SP_CP_GetModules(GUID);" +
+                    " SELECT COUNT(*) INTO Total FROM Module m JOIN Customer c ON c.Customer_Id = m.Customer_Id WHERE c.GUID = GUID; SELECT Total; END", db).ExecuteNonQuery();
+            }
+            var param = new Dictionary<string, object> { { "@GUID", 1001 }, { "@Total", 0 } };
+            var outParams = new List<string> { "@Total" };
+            Assert.Equal(2, new SqlHelper().GetSingleDataList<ModuleList>("SP_Test_Modules_Count", ref param, outParams).Count);
+            Assert.Equal(2, param["@Total"]);
+            param["@Total"] = 0;
+            var lists = new List<List<object>> { new List<object> { new ModuleList() } };
+            new SqlHelper().GetMultipleDataList(ref lists, "SP_Test_Modules_Count", ref param, outParams);
+            Assert.Equal(2, lists[0].Count);
+            Assert.Equal(2, param["@Total"]);
+        }
     }
 }
