@@ -43,7 +43,7 @@ namespace DataAccessLayer
                 if (conn.State == ConnectionState.Closed)
                     conn.Open();
                 cmd = conn.CreateCommand();
-                cmd.CommandTimeout = 300000;
+                cmd.CommandTimeout = 300;
                 cmd.CommandType = CommandType.StoredProcedure;
                 cmd.CommandText = strSPName;
                 if (@params != null)
@@ -189,7 +189,7 @@ namespace DataAccessLayer
                 cmd = conn.CreateCommand();
                 cmd.CommandType = CommandType.StoredProcedure;
                 cmd.CommandText = strSqlSPName;
-                cmd.CommandTimeout = 300000;
+                cmd.CommandTimeout = 300;
                 if (@params != null)
                 {
                     foreach (string str in @params.Keys)
@@ -228,7 +228,7 @@ namespace DataAccessLayer
                 cmd = conn.CreateCommand();
                 cmd.CommandType = CommandType.StoredProcedure;
                 cmd.CommandText = strSqlSPName;
-                cmd.CommandTimeout = 300000;
+                cmd.CommandTimeout = 300;
                 if (@params != null)
                 {
                     foreach (string str in @params.Keys)
@@ -315,7 +315,7 @@ namespace DataAccessLayer
                 objCmd = conn.CreateCommand();
                 objCmd.CommandType = CommandType.StoredProcedure;
                 objCmd.CommandText = strSPName;
-                objCmd.CommandTimeout = 300000;
+                objCmd.CommandTimeout = 300;
                 if (@params != null)
                 {
 
