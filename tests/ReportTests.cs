@@ -60,12 +60,19 @@ namespace Tests
             Assert.Empty(dl.GetTimesheet(filter));
         }
 
+        /// <summary>Opens the MariaDB database behind the stand-in, for what no TicketDL job reads or writes.</summary>
+        static MySqlConnection OpenMariaDb()
+        {
+            var db = new MySqlConnection("Server=127.0.0.1;Database=portal;User ID=portal;Password=portal");
+            db.Open();
+            return db;
+        }
+
         [Fact]
         public void SendOTP_stores_codes_that_VerifyOTP_accepts()
         {
             Assert.Equal("1", dl.SendOTP(new SendOTPFilter { Customer_Id = 2, Customer_Name = "Globex Foods", GUID = 1002 }));
-            using var db = new MySqlConnection("Server=127.0.0.1;Database=portal;User ID=portal;Password=portal");
-            db.Open();
+            using var db = OpenMariaDb();
             using var cmd = new MySqlCommand("SELECT Email_OTP, Mobile_OTP FROM Customer WHERE Customer_Id = @id", db);
             cmd.Parameters.AddWithValue("@id", 2);
             using var codes = cmd.ExecuteReader();
@@ -88,12 +95,9 @@ namespace Tests
         [Fact]
         public void GetSingleDataList_and_GetMultipleDataList_return_the_output_value_set_after_the_rows()
         {
-            using (var db = new MySqlConnection("Server=127.0.0.1;Database=portal;User ID=portal;Password=portal"))
-            {
-                db.Open();
+            using (var db = OpenMariaDb())
                 new MySqlCommand("CREATE OR REPLACE PROCEDURE SP_Test_Modules_Count(GUID INT, INOUT Total INT) BEGIN CALL SP_CP_GetModules(GUID);" +
                     " SELECT COUNT(*) INTO Total FROM Module m JOIN Customer c ON c.Customer_Id = m.Customer_Id WHERE c.GUID = GUID; SELECT Total; END", db).ExecuteNonQuery();
-            }
             var param = new Dictionary<string, object> { { "@GUID", 1001 }, { "@Total", 0 } };
             var outParams = new List<string> { "@Total" };
             Assert.Equal(2, new SqlHelper().GetSingleDataList<ModuleList>("SP_Test_Modules_Count", ref param, outParams).Count);
