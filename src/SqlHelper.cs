@@ -179,7 +179,7 @@ namespace DataAccessLayer
         /// </summary>
         public DataSet GetMultipleResultSets(string strSqlSPName, Dictionary<string, object> @params)
         {
-            SqlCommand cmd = new SqlCommand();
+            SqlCommand cmd;
             SqlDataAdapter da = null;
             DataSet ds = null;
             try
@@ -218,7 +218,7 @@ namespace DataAccessLayer
         /// </summary>
         public DataTable GetSingleResultSet(string strSqlSPName, Dictionary<string, object> @params)
         {
-            SqlCommand cmd = new SqlCommand();
+            SqlCommand cmd;
             SqlDataAdapter da = null;
             DataTable dt = null;
             try
@@ -375,7 +375,7 @@ namespace DataAccessLayer
                         if (!Equals(dr[property.Name], DBNull.Value))
                             property.SetValue(currentB, dr[property.Name], null);
                     }
-                    catch (IndexOutOfRangeException ex)
+                    catch (IndexOutOfRangeException)
                     {
                     }
                 }
