@@ -28,8 +28,7 @@ namespace DataAccessLayer
         {
             Dictionary<string, object> param = new Dictionary<string, object>();
             param.Add("@GUID", GUID);
-            var data = objSqlHelper.GetSingleDataList<ModuleList>("SP_CP_GetModules", ref param);
-            return data;
+            return objSqlHelper.GetSingleDataList<ModuleList>("SP_CP_GetModules", ref param);
         
         }
 
@@ -50,8 +49,7 @@ namespace DataAccessLayer
             param.Add("@Description", objFilter.Description);
             param.Add("@PageIndex", objFilter.PageIndex);
             param.Add("@PageSize", objFilter.PageSize);
-            var data = objSqlHelper.GetSingleDataList<TicketDetails>("SP_CP_GetTokenDetails_List", ref param);
-            return data;
+            return objSqlHelper.GetSingleDataList<TicketDetails>("SP_CP_GetTokenDetails_List", ref param);
         }
 
 
@@ -86,8 +84,7 @@ namespace DataAccessLayer
             outparamSize.Add(2000);
             outparamSize.Add(2000);
 
-            var retVal = 0;
-            retVal = objSqlHelper.ExecuteStoredProcedure("SP_CP_Token_InsertUpdate", ref param, outparam, outparamSize);
+            var retVal = objSqlHelper.ExecuteStoredProcedure("SP_CP_Token_InsertUpdate", ref param, outparam, outparamSize);
 			string strRetVal = "";
 
 			if (retVal>0) {
@@ -167,8 +164,7 @@ namespace DataAccessLayer
             outparamSize.Add(2000);
             outparamSize.Add(2000);
 
-            var retVal = 0;
-            retVal = objSqlHelper.ExecuteStoredProcedure("SP_CP_Token_Comment", ref param, outparam, outparamSize);
+            var retVal = objSqlHelper.ExecuteStoredProcedure("SP_CP_Token_Comment", ref param, outparam, outparamSize);
 			string strRetVal = "";
 
 			if (retVal>0) {
@@ -192,8 +188,7 @@ namespace DataAccessLayer
             outparam.Add("@SRNO");
             outparamSize.Add(2000);
 
-            var retVal = 0;
-            retVal = objSqlHelper.ExecuteStoredProcedure("SP_CP_Token_Escalate", ref param, outparam, outparamSize);
+            var retVal = objSqlHelper.ExecuteStoredProcedure("SP_CP_Token_Escalate", ref param, outparam, outparamSize);
 			string strRetVal = "";
 
 			if (retVal>0) {
@@ -222,8 +217,7 @@ namespace DataAccessLayer
             outparam.Add("@Prpgress_Id");
             outparamSize.Add(2000);
 
-            var retVal = 0;
-            retVal = objSqlHelper.ExecuteStoredProcedure("SP_CP_Token_SignOff", ref param, outparam, outparamSize);
+            var retVal = objSqlHelper.ExecuteStoredProcedure("SP_CP_Token_SignOff", ref param, outparam, outparamSize);
 			string strRetVal = "";
 
 			if (retVal>0) {
@@ -254,8 +248,7 @@ namespace DataAccessLayer
             List<int> outparamSize = new List<int>();
             outparam.Add("@Email_Id");
             outparamSize.Add(2000);
-            var retVal = 0;
-            retVal = objSqlHelper.ExecuteStoredProcedure("SP_CP_Token_Delete", ref param, outparam, outparamSize);
+            var retVal = objSqlHelper.ExecuteStoredProcedure("SP_CP_Token_Delete", ref param, outparam, outparamSize);
 			string strRetVal = "";
 
 			if (retVal>0) {
@@ -298,8 +291,7 @@ namespace DataAccessLayer
             List<int> outparamSize = new List<int>();
             outparam.Add("@Email_Id");
             outparamSize.Add(2000);
-            var retVal = 0;
-            retVal = objSqlHelper.ExecuteStoredProcedure(spName, ref param, outparam, outparamSize);
+            var retVal = objSqlHelper.ExecuteStoredProcedure(spName, ref param, outparam, outparamSize);
 			string strRetVal = "";
 
 			if (retVal>0) {
@@ -321,8 +313,7 @@ namespace DataAccessLayer
             param.Add("@Ref_Id", objFilter.Ref_Id);
             param.Add("@Email_From", objFilter.Email_From);
             param.Add("@UserName ", objFilter.UserName);
-            var dt = objSqlHelper.GetSingleResultSet("SP_CP_TokenAlert_Init", param);
-            return dt;
+            return objSqlHelper.GetSingleResultSet("SP_CP_TokenAlert_Init", param);
         }
         public int TokenAlertUpdate(int ItemId, string Remark, string Username)
         {
@@ -331,8 +322,7 @@ namespace DataAccessLayer
             param.Add("@Remark", Remark);
             param.Add("@UserName", Username);
             // Without output parameters no size list is needed, so null is passed for both.
-            var retVal = objSqlHelper.ExecuteStoredProcedure("SP_CP_TokenAlert_Update", ref param, null, null);
-            return retVal;
+            return objSqlHelper.ExecuteStoredProcedure("SP_CP_TokenAlert_Update", ref param, null, null);
         }
 
 
@@ -398,8 +388,7 @@ namespace DataAccessLayer
             param.Add("@Customer_ID", objFilter.Customer_ID);
             param.Add("@Module_ID", objFilter.Module_Id);
             param.Add("@IS_GENERAL ", objFilter.IS_GENERAL);
-            var ListTimeSheet = objSqlHelper.GetSingleDataList<TimeSheetData>("SP_EP_GetTimesheet", ref param);
-            return ListTimeSheet;
+            return objSqlHelper.GetSingleDataList<TimeSheetData>("SP_EP_GetTimesheet", ref param);
 
         }
         /// <summary>
@@ -416,9 +405,7 @@ namespace DataAccessLayer
             param.Add("@TimeSheet", dtTimesheet);
 
             List<string> outparam = new List<string>();
-            List<int> outparamSize = new List<int>();
-            int result = objSqlHelper.ExecuteStoredProcedure("SP_EP_TimeSheet_Save", ref param, outparam);
-            return result;
+            return objSqlHelper.ExecuteStoredProcedure("SP_EP_TimeSheet_Save", ref param, outparam);
         }
         /// <summary>
         /// Returns the affected row count as text, or "" when nothing was affected.
@@ -432,8 +419,7 @@ namespace DataAccessLayer
             param.Add("@Email", objFilter.Email == null ? "" : objFilter.Email);
             param.Add("@GUID", objFilter.GUID);
 
-            var retVal = 0;
-            retVal = objSqlHelper.ExecuteStoredProcedure("SP_SendOTP", ref param, null, null);
+            var retVal = objSqlHelper.ExecuteStoredProcedure("SP_SendOTP", ref param, null, null);
 
 			string strRetVal = "";
 
@@ -458,11 +444,9 @@ namespace DataAccessLayer
             outparam.Add("@Message");
             outparamSize.Add(2000);
 
-            string retVal = "";
             // The row count is ignored. The outcome is carried only by the @Message output.
             objSqlHelper.ExecuteStoredProcedure("SP_VerifyOTP", ref param, outparam, outparamSize);
-            retVal = param["@Message"].ToString();
-            return retVal;
+            return param["@Message"].ToString();
         }
 
     }
