@@ -153,8 +153,7 @@ namespace Tests
         [Fact]
         public void EmailTokenAlert_queues_an_alert_to_the_contact_and_TokenAlertUpdate_marks_it_sent()
         {
-            var ticket = NewTicket("alert me");
-            int id = Raise(ticket);
+            int id = Raise(NewTicket("alert me"));
             var alert = dl.EmailTokenAlert(new EmailFilters { WorkItem_Id = id, Process_Id = 4, Ref_Id = 5, Email_From = "desk@support.example", UserName = "desk" }).Rows.Cast<System.Data.DataRow>().Single();
             Assert.Equal(("T" + id.ToString("D6"), "asha@acme.example", 4), (alert["Token_No"], alert["Email_To"], alert["Process_Id"]));
             Assert.Equal(1, dl.TokenAlertUpdate((int)alert["Item_Id"], "sent", "desk"));
